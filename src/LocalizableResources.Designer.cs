@@ -138,6 +138,33 @@ namespace OdbcWrapper {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to ODBC Wrapper: Unable to bind SQL column 6..
+        /// </summary>
+        internal static string OdbcWrapper32_GetDatabaseInfo_ODBC_Wrapper__Unable_to_bind_SQL_column__6___ {
+            get {
+                return ResourceManager.GetString("OdbcWrapper32_GetDatabaseInfo_ODBC_Wrapper__Unable_to_bind_SQL_column__6___", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to ODBC Wrapper: Unable to bind SQL column 7..
+        /// </summary>
+        internal static string OdbcWrapper32_GetDatabaseInfo_ODBC_Wrapper__Unable_to_bind_SQL_column__7___ {
+            get {
+                return ResourceManager.GetString("OdbcWrapper32_GetDatabaseInfo_ODBC_Wrapper__Unable_to_bind_SQL_column__7___", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to ODBC Wrapper: Unable to bind SQL column 8..
+        /// </summary>
+        internal static string OdbcWrapper32_GetDatabaseInfo_ODBC_Wrapper__Unable_to_bind_SQL_column__8___ {
+            get {
+                return ResourceManager.GetString("OdbcWrapper32_GetDatabaseInfo_ODBC_Wrapper__Unable_to_bind_SQL_column__8___", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to ODBC Wrapper: Unable to connect to ODBC data source..
         /// </summary>
         internal static string OdbcWrapper32_GetDatabaseInfo_ODBC_Wrapper__Unable_to_connect_to_ODBC_data_source__ {
