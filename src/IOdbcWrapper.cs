@@ -36,6 +36,7 @@ namespace OdbcWrapper
         SchemaList,
         TablesAndViewsList,
         ColumnList,
-        DataTypes
+        DataTypes,
+        TableRelations
     }
 }

@@ -138,6 +138,69 @@ namespace OdbcWrapper
             Int16 nameLength4);
 
 
+        /// <summary>
+        /// The fourth name is the column-name pattern.
+        /// </summary>
+        [DllImport(Target, CharSet = CharSet.Ansi)]	
+        public static extern Int16  SQLColumns(
+            IntPtr statementHandle,
+            string catalogName,	
+            Int16 nameLength1,
+            string schemaName,
+            Int16 nameLength2,
+            string tableName, 
+            Int16 nameLength3,
+            string columnName, 
+            Int16 nameLength4);
+
+        /// <summary>
+        /// The all-types code lists every type the source supports.
+        /// </summary>
+        [DllImport(Target, CharSet = CharSet.Unicode)]
+        public static extern Int16 SQLGetTypeInfo(
+            IntPtr statementHandle,
+            Int16 dataType);
+
+        /// <summary>
+        /// Each name is paired with a character count; a null name with length 0 sets no filter.
+        /// </summary>
+        [DllImport(Target, CharSet = CharSet.Unicode)]
+        public static extern Int16 SQLForeignKeys(
+            IntPtr statementHandle,
+            string pkCatalogName,
+            Int16 pkCatalogNameLength,
+            string pkSchemaName,
+            Int16 pkSchemaNameLength,
+            string pkTableName,
+            Int16 pkTableNameLength,
+            string fkCatalogName,
+            Int16 fkCatalogNameLength,
+            string fkSchemaName,
+            Int16 fkSchemaNameLength,
+            string fkTableName,
+            Int16 fkTableNameLength);
+
+        /// <summary>
+        /// Reads a pointer attribute; a pointer is 32 bits wide in this process.
+        /// </summary>
+        [DllImport(Target, CharSet = CharSet.Unicode)]
+        public static extern Int16 SQLGetConnectAttr(
+            IntPtr hdbc,
+            Int32 attribute,
+            out IntPtr value,
+            Int32 bufferLength,
+            IntPtr stringLength);
+
+        /// <summary>
+        /// Passes a string attribute value; with CharSet.Unicode, stringLength counts characters.
+        /// </summary>
+        [DllImport(Target, CharSet = CharSet.Unicode)]
+        public static extern Int16 SQLSetConnectAttr(
+            IntPtr hdbc,
+            Int32 attribute,
+            string attrValue,
+            Int32 stringLength);
+
 	    /// <summary>
 	    /// Moves to the next row and fills any bound columns. The loop stops on the "no data"
 	    /// return code.

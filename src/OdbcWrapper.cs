@@ -4,7 +4,6 @@ using Qlik.Connectors.SDK.Common.DataContracts;
 using System;
 using System.Collections.Generic;
 using System.Data.Odbc;
-using System.Reflection;
 using System.Runtime.Versioning;
 using OdbcWrapper;
 using System.Data.Common;
@@ -69,6 +68,49 @@ namespace OdbcWrapper
         /// UnlockInitializer.
         /// </summary>
         protected abstract void UnlockDriver(IntPtr stmtHandle, string driverName, string connectionString);
+
+        internal static readonly ILog Log = LogManager.GetLogger(typeof(OdbcWrapper));
+
+        // The message of a failed bind, by column number less one.
+        internal static readonly string[] BindColumnErrors =
+        {
+            LocalizableResources.OdbcWrapper32_GetDatabaseInfo_ODBC_Wrapper__Unable_to_bind_SQL_column__1___,
+            LocalizableResources.OdbcWrapper32_GetDatabaseInfo_ODBC_Wrapper__Unable_to_bind_SQL_column__2___,
+            LocalizableResources.OdbcWrapper32_GetDatabaseInfo_ODBC_Wrapper__Unable_to_bind_SQL_column__3___,
+            LocalizableResources.OdbcWrapper32_GetDatabaseInfo_ODBC_Wrapper__Unable_to_bind_SQL_column__4___,
+            LocalizableResources.OdbcWrapper32_GetDatabaseInfo_ODBC_Wrapper__Unable_to_bind_SQL_column__5___,
+            LocalizableResources.OdbcWrapper32_GetDatabaseInfo_ODBC_Wrapper__Unable_to_bind_SQL_column__6___,
+            LocalizableResources.OdbcWrapper32_GetDatabaseInfo_ODBC_Wrapper__Unable_to_bind_SQL_column__7___,
+            LocalizableResources.OdbcWrapper32_GetDatabaseInfo_ODBC_Wrapper__Unable_to_bind_SQL_column__8___
+        };
+
+        internal static bool Succeeded(short returnCode)
+        {
+            return returnCode == (short)SqlReturnCode.SqlSuccess || returnCode == (short)SqlReturnCode.SqlSuccessWithInfo;
+        }
+
+        // Throws message, logged first, when a step did not succeed.
+        internal static void Check(short returnCode, string message)
+        {
+            if (!Succeeded(returnCode))
+            {
+                throw Fail(message);
+            }
+        }
+
+        internal static Exception Fail(string message)
+        {
+            Log.Error(message);
+            return new Exception(message);
+        }
+
+        // The name of the SqlDataTypes value of an ODBC type code; SQL_UNKNOWN_TYPE for a code the enum does not hold.
+        internal static string TypeName(string typeCode)
+        {
+            var code = int.Parse(typeCode);
+            return (Enum.IsDefined(typeof(SqlDataTypes), code) ? (SqlDataTypes)code : SqlDataTypes.SQL_UNKNOWN_TYPE).ToString();
+        }
+
         /// <summary>
         /// The default Automatic mode matches the backend to the current process. Forcing the other
         /// bitness loads a driver manager that the process cannot use.
