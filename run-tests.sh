@@ -3,7 +3,7 @@
 # and database from tests/OdbcWrapper.Tests/testdb.sql, then runs the tests.
 set -euo pipefail
 cd "$(dirname "$0")"
-if ! dpkg -s mono-complete unixodbc odbc-postgresql >/dev/null 2>&1; then
+if ! dpkg -s mono-complete unixodbc "odbc-postgresql:$(dpkg --print-architecture)" >/dev/null 2>&1; then
   apt-get update -qq
   DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mono-complete unixodbc odbc-postgresql >/dev/null
 fi
