@@ -17,3 +17,20 @@ CREATE DATABASE odbcwrapper_test OWNER odbcwrapper;
 SQL
 PGPASSWORD=odbcwrapper psql -q -v ON_ERROR_STOP=1 -h localhost -U odbcwrapper -d odbcwrapper_test -f tests/OdbcWrapper.Tests/testdb.sql
 dotnet test tests/OdbcWrapper.Tests
+
+# The 32-bit backend: each job, run by the example in a 32-bit process, prints what it prints here.
+dotnet build example -nologo -v q
+run_job() {
+  local out rc=0
+  out=$("$@" 2>/tmp/odbcwrapper-job.err) || rc=$?
+  printf '%s\n%s\nexit %s\n' "$out" "$(tail -n 1 /tmp/odbcwrapper-job.err)" "$rc"
+}
+cs=${ODBCWRAPPER_TEST_CONNECTION:-'Driver={PostgreSQL Unicode};Server=localhost;Port=5432;Database=odbcwrapper_test;Uid=odbcwrapper;Pwd=odbcwrapper;'}
+example=example/bin/Debug/net48/OdbcWrapperExample.exe
+for job in "databases postgres" "owners postgres" "tables odbcwrapper_test public postgres" "types" \
+  "columns odbcwrapper_test public orders postgres" "relations odbcwrapper_test public orders postgres" "unlock" "databases db2"; do
+  set -- $job
+  diff <(run_job mono "$example" "$1" "$cs" "${@:2}") <(run_job ../shared/mono32.sh "$example" "$1" "$cs" "${@:2}") \
+    || { echo "32-bit backend differs on: $job"; exit 1; }
+done
+echo "32-bit backend: 8 passed, 0 failed"
