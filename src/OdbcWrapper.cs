@@ -71,8 +71,8 @@ namespace OdbcWrapper
 
         internal static readonly ILog Log = LogManager.GetLogger(typeof(OdbcWrapper));
 
-        // The message of a failed bind, by column number less one.
-        internal static readonly string[] BindColumnErrors =
+        // The message of a failed bind, by column number less one, in the current culture.
+        internal static string[] BindColumnErrors => new[]
         {
             LocalizableResources.OdbcWrapper32_GetDatabaseInfo_ODBC_Wrapper__Unable_to_bind_SQL_column__1___,
             LocalizableResources.OdbcWrapper32_GetDatabaseInfo_ODBC_Wrapper__Unable_to_bind_SQL_column__2___,
