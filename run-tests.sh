@@ -20,10 +20,14 @@ dotnet test tests/OdbcWrapper.Tests
 
 # The 32-bit backend: each job, run by the example in a 32-bit process, prints what it prints here.
 dotnet build example -nologo -v q
+# Both runs of a job go at once, so each keeps its standard error in a file of its own. The 32-bit
+# runtime has no libmono-native: there log4net adds its settings error and trace, which are left out.
 run_job() {
-  local out rc=0
-  out=$("$@" 2>/tmp/odbcwrapper-job.err) || rc=$?
-  printf '%s\n%s\nexit %s\n' "$out" "$(tail -n 1 /tmp/odbcwrapper-job.err)" "$rc"
+  local out rc=0 err
+  err=$(mktemp)
+  out=$("$@" 2>"$err") || rc=$?
+  printf '%s\n%s\nexit %s\n' "$out" "$(grep -v '^log4net:ERROR\|^System\.NullReferenceException\|^  at ' "$err" | tail -n 1)" "$rc"
+  rm -f "$err"
 }
 cs=${ODBCWRAPPER_TEST_CONNECTION:-'Driver={PostgreSQL Unicode};Server=localhost;Port=5432;Database=odbcwrapper_test;Uid=odbcwrapper;Pwd=odbcwrapper;'}
 example=example/bin/Debug/net48/OdbcWrapperExample.exe
