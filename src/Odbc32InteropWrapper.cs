@@ -108,18 +108,17 @@ namespace OdbcWrapper
             Int32 stringLength);
 
         /// <summary>
-        /// The Cdecl convention is declared only here; the other imports use the platform default.
-        /// The bound buffer must stay pinned and alive until the statement is freed or unbound,
-        /// because the driver writes into it on every SQLFetch.
+        /// The bound buffer and indicator must stay pinned and alive until the statement is freed
+        /// or unbound, because the driver writes into them on every SQLFetch.
         /// </summary>
-        [DllImport(Target, CallingConvention = CallingConvention.Cdecl)]
+        [DllImport(Target)]
         public static extern Int16 SQLBindCol(
             IntPtr statementHandle,
             ushort columnNumber,
             ushort targetType,
             IntPtr targetValue,
             Int32 bufferLength,
-            out IntPtr strLenOrInd);
+            IntPtr strLenOrInd);
 
         /// <summary>
         /// Each name can be passed as null, and the paired length then tells the driver how to

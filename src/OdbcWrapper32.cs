@@ -117,11 +117,9 @@ namespace OdbcWrapper
             IntPtr environmentHandle = IntPtr.Zero, connectionHandle = IntPtr.Zero, statementHandle = IntPtr.Zero;
             var columnCount = metadataType == OdbcMetadataType.TableRelations ? 8 : 5;
             // The driver writes into each column's buffer and indicator on every fetch, so both
-            // stay fixed until the statement is freed: SQLBindCol takes the indicator as out
-            // IntPtr, so the indicators are a pinned array.
+            // stay allocated until the statement is freed.
             var values = Marshal.AllocHGlobal(columnCount * ColumnBufferLength);
-            var indicators = new IntPtr[columnCount];
-            var pinnedIndicators = GCHandle.Alloc(indicators, GCHandleType.Pinned);
+            var indicators = Marshal.AllocHGlobal(columnCount * IntPtr.Size);
             try
             {
                 Connect(connectionString, ref environmentHandle, ref connectionHandle);
@@ -161,7 +159,7 @@ namespace OdbcWrapper
                 for (var column = 0; column < columnCount; column++)
                 {
                     Check(Odbc32InteropWrapper.SQLBindCol(statementHandle, (ushort)(column + 1), SqlConstants.SQL_C_CHAR,
-                            values + column * ColumnBufferLength, ColumnBufferLength, out indicators[column]),
+                            values + column * ColumnBufferLength, ColumnBufferLength, indicators + column * IntPtr.Size),
                         BindColumnErrors[column]);
                 }
 
@@ -171,7 +169,7 @@ namespace OdbcWrapper
                 {
                     Check(fetchCode, LocalizableResources.OdbcWrapper32_GetDatabaseInfo_ODBC_Wrapper__Unable_to_execute_SQLTables__);
                     rows.Add(Enumerable.Range(0, columnCount)
-                        .Select(column => indicators[column].ToInt32() == SqlConstants.SQL_NULL_DATA
+                        .Select(column => Marshal.ReadIntPtr(indicators, column * IntPtr.Size).ToInt32() == SqlConstants.SQL_NULL_DATA
                             ? ""
                             : Marshal.PtrToStringAnsi(values + column * ColumnBufferLength))
                         .ToArray());
@@ -182,7 +180,7 @@ namespace OdbcWrapper
             {
                 Release(environmentHandle, connectionHandle, statementHandle);
                 Marshal.FreeHGlobal(values);
-                pinnedIndicators.Free();
+                Marshal.FreeHGlobal(indicators);
             }
         }
 
