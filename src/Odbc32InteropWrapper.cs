@@ -281,15 +281,15 @@ namespace OdbcWrapper
             out Int32 StrLen_or_Ind);
 
         /// <summary>
-        /// ODBC 2.x block fetch. RowStatusArray is a single Int32 here, so it suits only a rowset
-        /// size of one.
+        /// ODBC 2.x block fetch. RowStatusArray gets one status for each row of the rowset, so it
+        /// holds at least the rowset size.
         /// </summary>
         [DllImport(Target, CharSet = CharSet.Ansi)]	
         public static extern Int16 SQLExtendedFetch(
             IntPtr StatementHandle, 
             UInt16 FetchOrientation, 
-            UInt16 FetchOffset, 
+            Int32 FetchOffset, 
             out IntPtr RowCountPtr, 
-            out Int32 RowStatusArray);
+            [Out] UInt16[] RowStatusArray);
     }
 }

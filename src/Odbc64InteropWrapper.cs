@@ -7,7 +7,7 @@ namespace OdbcWrapper
     /// <summary>
     /// The same entry points as the 32-bit wrapper, with pointer-sized handle parameters for the
     /// 64-bit backend. Several calls are overloaded so callers can pass a value, a pointer or an
-    /// out parameter.
+    /// array.
     /// </summary>
     internal class Odbc64InteropWrapper
     {
@@ -119,13 +119,14 @@ namespace OdbcWrapper
         /// <summary>
         /// These overloads differ only in how attrValue is marshalled. Pick the one matching the
         /// attribute's type, because the native side reads the argument as either a value or an
-        /// address.
+        /// address. A deferred pointer attribute keeps the address: an array is pinned only for
+        /// the call, so the caller keeps it pinned until the statement is freed.
         /// </summary>
         [DllImport(Target, SetLastError = true)]
         public static extern Int16 SQLSetStmtAttr(
             IntPtr envHandle,
             Int32 attribute,
-            out UInt32 attrValue,
+            UInt64[] attrValue,
             Int32 stringLength);
 	    
         [DllImport(Target, SetLastError = true)]
@@ -146,7 +147,7 @@ namespace OdbcWrapper
         public static extern Int16 SQLSetStmtAttr(
             IntPtr envHandle,
             Int32 attribute,
-            out IntPtr attrValue,
+            IntPtr[] attrValue,
             Int32 stringLength);
 	    
         [DllImport(Target, SetLastError = true)]
@@ -168,8 +169,8 @@ namespace OdbcWrapper
             out Int32 stringLength);
 
         /// <summary>
-        /// The strLenOrInd out parameter is filled once at bind time; it does not track the
-        /// indicator the driver writes on each fetch.
+        /// The driver writes the indicator at strLenOrInd on each fetch, so that memory must
+        /// outlive every fetch.
         /// </summary>
         [DllImport(Target, CallingConvention = CallingConvention.Cdecl)]
         public static extern Int16 SQLBindCol(
@@ -178,7 +179,7 @@ namespace OdbcWrapper
             Int16 targetType,
             IntPtr targetValue,
             Int32 bufferLength,
-            out IntPtr strLenOrInd);
+            IntPtr strLenOrInd);
 
         /// <summary>
         /// HandleRef keeps the managed owner of the buffer reachable during the call only; the
@@ -190,7 +191,7 @@ namespace OdbcWrapper
             ushort columnNumber,
             Int16 targetType,
             HandleRef targetValue,
-            Int32 bufferLength,
+            Int64 bufferLength,
             IntPtr strLenOrInd);
 
         /// <summary>
@@ -206,15 +207,15 @@ namespace OdbcWrapper
             [Out] IntPtr strLenOrInd);
 
         /// <summary>
-        /// SizeConst fixes the marshalled array at 100 entries no matter how many strings the
-        /// caller supplies.
+        /// The array is pinned only for the call, and the driver writes into it on every fetch, so
+        /// the caller keeps it pinned until the statement is freed.
         /// </summary>
         [DllImport(Target, CallingConvention = CallingConvention.Cdecl)]
         public static extern Int16 SQLBindCol(
             IntPtr statementHandle,
             ushort columnNumber,
             Int16 targetType,
-            [In] [Out] [MarshalAs(UnmanagedType.LPArray, SizeConst = 100)] string[] targetValue,
+            [In] [Out] byte[] targetValue,
             Int64 bufferLength,
             [In] [Out] IntPtr strLenOrInd);
 
@@ -284,7 +285,7 @@ namespace OdbcWrapper
         public static extern Int16 SQLFetchScroll(
           IntPtr statementHandle,
           UInt16 FetchOrientation,
-          UInt16 FetchOffset);
+          Int64 FetchOffset);
 
         // Used to terminate processing on a handle’s statement, close any open cursors associated with the handle, 
         // discard pending results, and, optionally, free all resources associated with the statement handle.
@@ -351,20 +352,20 @@ namespace OdbcWrapper
             UInt16 ColumnNumber, 
             UInt16 TargetType, 
             StringBuilder TargetValue, 
-            Int32 BufferLength,
-            out Int32 StrLen_or_Ind);
+            Int64 BufferLength,
+            out Int64 StrLen_or_Ind);
 
         /// <summary>
-        /// Here RowStatusArray is received as a pointer rather than as an Int32, as it is in the
-        /// 32-bit wrapper.
+        /// RowStatusArray gets one status for each row of the rowset, so it holds at least the
+        /// rowset size.
         /// </summary>
         [DllImport(Target, CharSet = CharSet.Ansi)]	
         public static extern Int16 SQLExtendedFetch(
             IntPtr StatementHandle,
             UInt16 FetchOrientation,
-            UInt16 FetchOffset,
+            Int64 FetchOffset,
             out IntPtr RowCountPtr,
-            out IntPtr RowStatusArray);
+            [Out] UInt16[] RowStatusArray);
 
         /// <summary>
         /// Each name is paired with a character count. Fill either the primary-key names or the
