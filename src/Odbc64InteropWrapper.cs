@@ -235,7 +235,7 @@ namespace OdbcWrapper
 			IntPtr nullablePtr);
 
         /// <summary>
-        /// Here the fourth name is the table-type filter, despite its parameter name.
+        /// The fourth name is the table-type filter.
         /// </summary>
         [DllImport(Target, CharSet = CharSet.Ansi)]	
         public static extern Int16  SQLTables(
@@ -246,11 +246,11 @@ namespace OdbcWrapper
             Int16 nameLength2,
             string tableName, 
             Int16 nameLength3,
-            string columnName, 
+            string tableType, 
             Int16 nameLength4);
 
         /// <summary>
-        /// The fourth name is the column-name pattern, despite its parameter name.
+        /// The fourth name is the column-name pattern.
         /// </summary>
         [DllImport(Target, CharSet = CharSet.Ansi)]	
         public static extern Int16  SQLColumns(
@@ -261,7 +261,7 @@ namespace OdbcWrapper
             Int16 nameLength2,
             string tableName, 
             Int16 nameLength3,
-            string tableType, 
+            string columnName, 
             Int16 nameLength4);
 
         /// <summary>
