@@ -124,35 +124,35 @@ namespace OdbcWrapper
         /// </summary>
         [DllImport(Target, SetLastError = true)]
         public static extern Int16 SQLSetStmtAttr(
-            IntPtr envHandle,
+            IntPtr statementHandle,
             Int32 attribute,
             UInt64[] attrValue,
             Int32 stringLength);
 	    
         [DllImport(Target, SetLastError = true)]
         public static extern Int16 SQLSetStmtAttr(
-            IntPtr envHandle,
+            IntPtr statementHandle,
             Int32 attribute,
             UInt32 attrValue,
             Int32 stringLength);
 	    
         [DllImport(Target, SetLastError = true)]
         public static extern Int16 SQLSetStmtAttr(
-            IntPtr envHandle,
+            IntPtr statementHandle,
             Int32 attribute,
             IntPtr attrValue,
             Int32 stringLength);
 	    
         [DllImport(Target, SetLastError = true)]
         public static extern Int16 SQLSetStmtAttr(
-            IntPtr envHandle,
+            IntPtr statementHandle,
             Int32 attribute,
             IntPtr[] attrValue,
             Int32 stringLength);
 	    
         [DllImport(Target, SetLastError = true)]
         public static extern Int16 SQLSetStmtAttr(
-            IntPtr envHandle,
+            IntPtr statementHandle,
             Int32 attribute,
             Int32 attrValue,
             Int32 stringLength);
@@ -162,7 +162,7 @@ namespace OdbcWrapper
 	    /// </summary>
 	    [DllImport(Target, SetLastError = true)]
 	    public static extern Int16  SQLGetStmtAttr(
-            IntPtr envHandle,
+            IntPtr statementHandle,
             Int32 attribute,
             out IntPtr attrValue,
             Int32 bufferLength,
