@@ -388,16 +388,16 @@ namespace OdbcWrapper
             int fkTableNameLength);
 
         /// <summary>
-        /// Reads a connection attribute as a pointer-sized value into unlockFuncPtr; the last
-        /// argument receives the length output.
+        /// Reads a connection attribute as a pointer-sized value; stringLength receives the
+        /// length output.
         /// </summary>
         [DllImport(Target, CharSet = CharSet.Unicode)]
         public static extern Int16 SQLGetConnectAttr(
             IntPtr hdbc,
-            Int32 SQL_ATTR_UNLOCK_FUNCTION,
-            out IntPtr unlockFuncPtr,
-            Int32 SQL_IS_POINTER,
-            IntPtr nullable);
+            Int32 attribute,
+            out IntPtr value,
+            Int32 bufferLength,
+            IntPtr stringLength);
 
         /// <summary>
         /// Passes a string attribute value; with CharSet.Unicode, stringLength counts characters.
