@@ -20,6 +20,8 @@ dotnet test tests/OdbcWrapper.Tests
 
 # The 32-bit backend: each job, run by the example in a 32-bit process, prints what it prints here.
 dotnet build example -nologo -v q
+# mono32.sh installs the 32-bit runtime on its first run; that goes first, so apt says nothing in a job.
+../shared/mono32.sh --version >/dev/null 2>&1
 # Both runs of a job go at once, so each keeps its standard error in a file of its own. The 32-bit
 # runtime has no libmono-native: there log4net adds its settings error and trace, which are left out.
 run_job() {
